@@ -221,8 +221,6 @@ public class GamePlayOptionsSubPanel : MonoBehaviour
                                                          ? true
                                                          : false);
         }
-
-        _initialized = true;
     }
 
     /// <summary>
