@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Helper;
+using Prototype.NetworkLobby;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -21,16 +22,26 @@ public static class Scene
 
     private const BindingFlags AnyMember = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
     private static readonly List<GameObject> _objects = new List<GameObject>();
+    private static readonly List<GameObject> _waking = new List<GameObject>();
     private static readonly JsonSerializerOptions _json = new JsonSerializerOptions { IncludeFields = true, ReferenceHandler = ReferenceHandler.IgnoreCycles };
 
     public static void Build()
     {
         Destroy();
         SceneManager.LoadScene("MainMenu");
+        NewObject("GamesparksManager").AddComponent<GamesparksManager>();
         NewObject("GameSetupScript").AddComponent<GameSetupScript>();
+        NewObject("LevelDatabase").AddComponent<LevelDatabase>();
+        NewObject("CampaignData").AddComponent<CampaignData>();
+        NewObject("CampaignManager").AddComponent<CampaignManager>();
+        NewObject("ItemDatabase").AddComponent<ItemDatabase>();
+        NewObject("GameSparksMessages").AddComponent<GameSparksMessages>();
+        BuildMenus();
+        BuildLobby();
         BuildOptionsPanel();
         // As a loaded scene wakes: each object in order, once all serialized fields are set.
-        _objects.ForEach(x => x.SetActive(true));
+        _waking.ForEach(x => x.SetActive(true));
+        _waking.Clear();
     }
 
     public static void Destroy()
@@ -173,11 +184,15 @@ public static class Scene
         return System.Convert.ChangeType(text, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);
     }
 
-    private static GameObject NewObject(string name)
+    private static GameObject NewObject(string name, bool active = true)
     {
         var gameObject = new GameObject(name);
         gameObject.SetActive(false);
         _objects.Add(gameObject);
+        if (active)
+        {
+            _waking.Add(gameObject);
+        }
         return gameObject;
     }
 
@@ -197,6 +212,31 @@ public static class Scene
         dropdown.options.AddRange(options.Select(x => new Dropdown.OptionData { text = x }));
         dropdown.onValueChanged.AddListener(value => changed());
         return dropdown;
+    }
+
+    // The main menu with the player's details and the online menu, and the race's menu.
+    private static void BuildMenus()
+    {
+        var details = NewObject("PlayerDetailsCanvas");
+        Serialize(details.AddComponent<PlayerDetailsCanvas>(), "_playerNameText", details.AddComponent<Text>());
+        Serialize(NewObject("MainMenuScreenBehaviour").AddComponent<MainMenuScreenBehaviour>(), "_mainMenu", NewObject("MainMenu"), "_onlineMenu", NewObject("OnlineMenu"));
+        Serialize(NewObject("MenuBehaviour").AddComponent<MenuBehaviour>(), "_lostConnectionPanel", NewObject("LostConnectionPanel", false));
+    }
+
+    // The friends' lobby: eight player panels, each with its host icon, and its buttons and panels.
+    private static void BuildLobby()
+    {
+        var lobby = NewObject("LobbyMainMenu").AddComponent<LobbyMainMenu>();
+        lobby.GameSparksClientControl = NewObject("GamesparksClientControl").AddComponent<GamesparksClientControl>();
+        for (int i = 0; i < 8; i++)
+        {
+            var panel = NewObject("PlayerPanel" + i, i == 0).AddComponent<LobbyPlayerPanel>();
+            panel.NameText = panel.gameObject.AddComponent<Text>();
+            panel.HostIcon = NewObject("HostIcon" + i, false).AddComponent<Image>();
+            lobby.PlayerPanels.Add(panel);
+        }
+        Serialize(lobby, "_readyPanelButton", NewObject("ReadyPanelButton", false), "_startRaceButton", NewObject("StartRaceButton", false),
+            "_raceTimePanel", NewObject("RaceTimePanel", false), "_friendsPanel", NewObject("FriendsPanel"), "_backButton", NewObject("LobbyBackButton").AddComponent<Button>());
     }
 
     // The gameplay options screen: its controls' events call ChangeValue and ChangeBotLevelValue.

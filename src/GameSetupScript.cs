@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The game's settings for the races to come, kept across scenes.
@@ -11,12 +12,25 @@ public class GameSetupScript : MonoBehaviour
 
     public static GameSetupScript Instance;
 
+    // PlayOnline: the online menu is open; OnlineMode: playing with the lobby's players.
+    public bool PlayOnline;
+    public bool OnlineMode;
+    public bool HasBeenDisconnected;
+    public bool RankedRace;
+    public string PlayerCountry;
     public bool EnableChallengeNotifications = true;
     public bool EnableChallengeNotificationsInGame = true;
 
     // [0] is the player's name, [1..7] the bots' names.
     public List<string> FunNamesList = new List<string> { "Player", "Bot 1", "Bot 2", "Bot 3", "Bot 4", "Bot 5", "Bot 6", "Bot 7" };
     public List<BotStats> BotsStats = new List<BotStats>();
+    // The lobby's players; [0] is the controlled player.
+    public List<PlayerInfo> PlayerInfos = new List<PlayerInfo> { new PlayerInfo() };
+
+    /// <summary>
+    /// How long matchmaking looks for players, in seconds, as the server sets it.
+    /// </summary>
+    public int FindMatchTime { get; private set; } = 10;
 
     void Awake()
     {
@@ -42,5 +56,18 @@ public class GameSetupScript : MonoBehaviour
     public BotStats SetSkillValue(int skill)
     {
         return new BotStats { PrefsValue = skill };
+    }
+
+    public void setFindMatchTime(int time)
+    {
+        FindMatchTime = time;
+    }
+
+    /// <summary>
+    /// Whether a race level is loaded.
+    /// </summary>
+    public bool IsThisAGameScene()
+    {
+        return LevelDatabase.Instance.LevelDataList.Exists(x => x.BuildName == SceneManager.GetActiveScene().name);
     }
 }

@@ -82,7 +82,7 @@ public class GamesparksManager : MonoBehaviour {
 	{
 		yield return new WaitForSeconds(2f);
 
-		Response = null;
+		ConnectionResponse = null;
 		new LogEventRequest().SetEventKey("CheckConnection").Send((response) => {
 			ConnectionResponse = response;
 			if (!response.HasErrors)
@@ -670,7 +670,7 @@ public class GamesparksManager : MonoBehaviour {
 				}
 				else
 				{
-					Debug.Log("Error changing displayname...");
+					Debug.Log("Error changing password...");
 				}
 			});
 	}
@@ -679,7 +679,7 @@ public class GamesparksManager : MonoBehaviour {
 	public IEnumerator GetAccountDetails()
 	{
 		Debug.LogError ("GetAccountDetails auth " + GS.Authenticated);
-		Response = null;
+		AccountResponse = null;
 		new AccountDetailsRequest()
 			.SetDurable(false)
 			.Send((response) => {

@@ -1,11 +1,15 @@
 using System;
 using System.IO;
+using GameSparks;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Each test starts from empty PlayerPrefs of its own and the example's scene.</summary>
+/// <summary>
+/// Each test starts from empty PlayerPrefs of its own, a reset server stand-in and, once built,
+/// the example's scene.
+/// </summary>
 public abstract class SceneTest : IDisposable
 {
     public static readonly string PrefsPath = Path.Combine(Path.GetTempPath(), "game-tests-playerprefs.json");
@@ -14,11 +18,31 @@ public abstract class SceneTest : IDisposable
     {
         Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", PrefsPath);
         PlayerPrefs.DeleteAll();
+        GameSparksServer.Reset();
     }
+
+    protected static GamesparksManager Manager => GamesparksManager.Instance;
 
     protected static void Run(params string[] lines) => Array.ForEach(lines, Scene.Execute);
 
     protected static object Get(string path) => Scene.Resolve(path);
+
+    /// <summary>What running the lines printed: the server stand-in logs each request and answer.</summary>
+    protected static string Output(params string[] lines)
+    {
+        var console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            Run(lines);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
 
     public void Dispose() => Scene.Destroy();
 }

@@ -1,0 +1,6 @@
+public class AntigravItem
+{
+    public string VirtualGoodName;
+    public bool IsInvisibleToPlayer;
+    public bool locked;
+}

@@ -1,0 +1,6 @@
+public class CampaignCup
+{
+    public string CupName;
+    public bool IsLocked;
+    public int currentLevel;
+}

@@ -1,0 +1,10 @@
+public static class GameManager
+{
+    public enum RaceType
+    {
+        Single,
+        TimeTrial,
+        Elimination,
+        Tournament,
+    }
+}
