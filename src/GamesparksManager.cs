@@ -275,6 +275,7 @@ public class GamesparksManager : MonoBehaviour {
 			if (!response.HasErrors)
 			{
 				Debug.LogError( "User invited " );
+				LobbyMainMenu.Instance.InvitesIDList.Add( playerID );
 			}
 			else
 			{

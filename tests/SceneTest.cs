@@ -28,14 +28,16 @@ public abstract class SceneTest : IDisposable
     protected static object Get(string path) => Scene.Resolve(path);
 
     /// <summary>What running the lines printed: the server stand-in logs each request and answer.</summary>
-    protected static string Output(params string[] lines)
+    protected static string Output(params string[] lines) => Output(() => Run(lines));
+
+    protected static string Output(Action action)
     {
         var console = Console.Out;
         var output = new StringWriter();
         Console.SetOut(output);
         try
         {
-            Run(lines);
+            action();
         }
         finally
         {

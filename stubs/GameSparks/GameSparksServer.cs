@@ -60,6 +60,7 @@ namespace GameSparks
             _challengeCreators.Clear();
             _player = null;
             _available = true;
+            _lastId = 0;
         }
 
         internal static GSData Handle(GSData request)
