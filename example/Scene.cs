@@ -64,6 +64,11 @@ public static class Scene
             return;
         }
         int dot = words[0].LastIndexOf('.');
+        if (words[0].EndsWith("]"))
+        {
+            Print(line.Trim(), Resolve(words[0]));
+            return;
+        }
         var (target, members) = Members(Resolve(words[0].Substring(0, dot)), words[0].Substring(dot + 1));
         var args = words.Skip(1).ToArray();
         var method = members.OfType<MethodInfo>().FirstOrDefault(m => m.GetParameters().Count(p => !p.IsOptional) <= args.Length && args.Length <= m.GetParameters().Length);

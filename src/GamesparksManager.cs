@@ -1546,7 +1546,7 @@ public class GamesparksManager : MonoBehaviour {
 		Response = null;
 		new LogEventRequest()
 			.SetEventKey("Set_Elo_Score")
-			.SetEventAttribute(Leaderboard, "Leaderboard")
+			.SetEventAttribute("Leaderboard", Leaderboard)
 			.SetEventAttribute("SCORER", value)
 				.Send((response) => {
 				Response = response;
