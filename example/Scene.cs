@@ -105,7 +105,7 @@ public static class Scene
         }
     }
 
-    private static void RunFrames()
+    public static void RunFrames()
     {
         for (float end = Time.time + LineTimeLimit; Time.time < end && Time.NextFrame();)
         {

@@ -127,9 +127,7 @@ public class SaveAndLeaderboardTests : SceneTest
         foreach (var routine in routines)
         {
             Manager.StartCoroutine(routine());
-            while (Time.NextFrame())
-            {
-            }
+            Scene.RunFrames();
         }
     }
 }
