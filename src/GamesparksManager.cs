@@ -60,9 +60,14 @@ public class GamesparksManager : MonoBehaviour {
 
 	void OnDestroy()
 	{
+		if( Instance != this )
+		{
+			return;
+		}
 		if( LobbyMainMenu.Instance.GameSparksClientControl.IsInAChallenge == true && DidICreateThisChallenge( CurrentChallengeID ) == true )
 		{
 			WithdrawChallenge();
+			CurrentChallengeID = string.Empty;
 		}
 		LeaveCurrentChallenge();
 
@@ -263,6 +268,11 @@ public class GamesparksManager : MonoBehaviour {
 			});
 			while (localResponse == null) {
 				yield return null;
+			}
+			if (localResponse.HasErrors) {
+				Debug.LogError ("Challenge not created : " + localResponse.Errors.JSON);
+				LobbyMainMenu.Instance.GameSparksClientControl.IsInAChallenge = false;
+				yield break;
 			}
 		}
 

@@ -12,6 +12,7 @@ public class ConnectionAndAccountTests : SceneTest
     {
         Run("GamesparksManager.StartCheckConnection");
         Assert.True(Manager.IsOnline);
+        Assert.Contains("\"eventKey\":\"SetTimeStamp\"", Output("GamesparksManager.SaveGameInfo"));
 
         GameSparksServer.SetAvailable(false);
         Run("GamesparksManager.StartCheckConnection");

@@ -39,6 +39,11 @@ public class LobbyTests : SceneTest
     [Fact]
     public void InvitingCreatesMyChallengeOnceAndRecordsTheInvitedPlayers()
     {
+        GameSparksServer.SetAvailable(false);
+        Assert.DoesNotContain("InviteFriends", Output("GamesparksManager.SendInvitationToFriend f1"));
+        Assert.False(Lobby.IsInAChallenge);
+        GameSparksServer.SetAvailable(true);
+
         string output = Output("GamesparksManager.SendInvitationToFriend f1", "GamesparksManager.SendInvitationToFriend f2");
 
         Assert.Single(Regex.Matches(output, "CreateChallengeRequest"));
@@ -150,10 +155,12 @@ public class LobbyTests : SceneTest
     {
         Run("GamesparksManager.SendInvitationToFriend f1");
         string challenge = Manager.CurrentChallengeID;
+        new GameObject("GamesparksManager").AddComponent<GamesparksManager>();
+        Assert.True(Lobby.IsInAChallenge);
 
         string output = Output(Scene.Destroy);
 
-        Assert.Contains($"\"kind\":\"WithdrawChallengeRequest\",\"challengeInstanceId\":\"{challenge}\"", output);
+        Assert.Single(Regex.Matches(output, $"\"kind\":\"WithdrawChallengeRequest\",\"challengeInstanceId\":\"{challenge}\""));
         Assert.Contains($"answer: {{\"challengeInstanceId\":\"{challenge}\"}}", output);
     }
 }
