@@ -133,38 +133,31 @@ public class GamePlayOptionsSubPanel : MonoBehaviour
         // BotsStats is used as the default below.
         if (PlayerPrefs.HasKey("Bot1Skill"))
         {
-            var tempValue = PlayerPrefs.GetInt("Bot1Skill");
-            GameSetupScript.Instance.BotsStats[0].PrefsValue = tempValue;
+            GameSetupScript.Instance.BotsStats[0].PrefsValue = PlayerPrefs.GetInt("Bot1Skill");
         }
         if (PlayerPrefs.HasKey("Bot2Skill"))
         {
-            var tempValue = PlayerPrefs.GetInt("Bot2Skill");
-            GameSetupScript.Instance.BotsStats[1].PrefsValue = tempValue;
+            GameSetupScript.Instance.BotsStats[1].PrefsValue = PlayerPrefs.GetInt("Bot2Skill");
         }
         if (PlayerPrefs.HasKey("Bot3Skill"))
         {
-            var tempValue = PlayerPrefs.GetInt("Bot3Skill");
-            GameSetupScript.Instance.BotsStats[2].PrefsValue = tempValue;
+            GameSetupScript.Instance.BotsStats[2].PrefsValue = PlayerPrefs.GetInt("Bot3Skill");
         }
         if (PlayerPrefs.HasKey("Bot4Skill"))
         {
-            var tempValue = PlayerPrefs.GetInt("Bot4Skill");
-            GameSetupScript.Instance.BotsStats[3].PrefsValue = tempValue;
+            GameSetupScript.Instance.BotsStats[3].PrefsValue = PlayerPrefs.GetInt("Bot4Skill");
         }
         if (PlayerPrefs.HasKey("Bot5Skill"))
         {
-            var tempValue = PlayerPrefs.GetInt("Bot5Skill");
-            GameSetupScript.Instance.BotsStats[4].PrefsValue = tempValue;
+            GameSetupScript.Instance.BotsStats[4].PrefsValue = PlayerPrefs.GetInt("Bot5Skill");
         }
         if (PlayerPrefs.HasKey("Bot6Skill"))
         {
-            var tempValue = PlayerPrefs.GetInt("Bot6Skill");
-            GameSetupScript.Instance.BotsStats[5].PrefsValue = tempValue;
+            GameSetupScript.Instance.BotsStats[5].PrefsValue = PlayerPrefs.GetInt("Bot6Skill");
         }
         if (PlayerPrefs.HasKey("Bot7Skill"))
         {
-            var tempValue = PlayerPrefs.GetInt("Bot7Skill");
-            GameSetupScript.Instance.BotsStats[6].PrefsValue = tempValue;
+            GameSetupScript.Instance.BotsStats[6].PrefsValue = PlayerPrefs.GetInt("Bot7Skill");
         }
 
 
