@@ -164,8 +164,6 @@ public class GamesparksManager : MonoBehaviour {
 			.SetSyncDisplayName(true)
 				.SetDoNotLinkToCurrentPlayer(true)
 			.Send((response) =>	{
-				bool? isNewPlayer = true;
-
 				SteamAccountResponse = response;
 				if (!response.HasErrors)
 				{
@@ -174,7 +172,7 @@ public class GamesparksManager : MonoBehaviour {
 					details.DisplayName = response.DisplayName;
 					details.PlayerID = response.UserId;
 					SaveManager.SavePlayerDetails (details);
-					if (response.NewPlayer == isNewPlayer && PlayerDetailsCanvas.Instance != null) {
+					if (response.NewPlayer == true && PlayerDetailsCanvas.Instance != null) {
 						StartCoroutine( PlayerDetailsCanvas.Instance.RefreshUI() );
 					}
 					OnlineVersionNumber = response.ScriptData.GetFloat ("GameVersion") ?? 0f;
@@ -196,12 +194,10 @@ public class GamesparksManager : MonoBehaviour {
 
 			if (!response.HasErrors)
 			{
-				bool result = true;
 				foreach (var data in response.Friends) {
 					
 					int index = LobbyMainMenu.FriendsConnected.FindIndex(x => x.PlayerID == data.Id);
-					bool? IsOnline = data.Online;
-					if( IsOnline == result )
+					if( data.Online == true )
 					{
 						if( index >= 0 )
 						{
@@ -585,8 +581,6 @@ public class GamesparksManager : MonoBehaviour {
 		new PSNConnectRequest()
 			.SetAuthorizationCode( PS4Manager.Instance.AuthCode )
 			.Send( ( response ) => {
-				bool? isNewPlayer = true;
-
 				Debug.Log( "PSNConnectRequest" );
 				Debug.Log( "errors ? " + response.HasErrors );
 				Debug.Log( "response.UserId "+ response.UserId );
@@ -602,7 +596,7 @@ public class GamesparksManager : MonoBehaviour {
 					details.DisplayName = response.DisplayName;
 					details.PlayerID = response.UserId;
 
-					if (response.NewPlayer == isNewPlayer && PlayerDetailsCanvas.Instance != null) {
+					if (response.NewPlayer == true && PlayerDetailsCanvas.Instance != null) {
 						StartCoroutine (PlayerDetailsCanvas.Instance.RefreshUI ());
 					}
 					SaveManager.SavePlayerDetails (details);
