@@ -227,7 +227,6 @@ public class GamesparksManager : MonoBehaviour {
 						}
 					}
 				}
-				GSData scriptData = response.ScriptData;
 			}
 		});
 		
@@ -258,7 +257,6 @@ public class GamesparksManager : MonoBehaviour {
 					CurrentChallengeID = response.ChallengeInstanceId;
 					_createdChallenges.Add (response.ChallengeInstanceId);
 					Debug.LogError ("Challenge instance ID : " + CurrentChallengeID);
-					GSData scriptData = response.ScriptData;
 					LobbyMainMenu.Instance.GameSparksClientControl.ChallengeCreator = true;
 				}
 			});
@@ -508,9 +506,6 @@ public class GamesparksManager : MonoBehaviour {
 				});
 		}
 		new WithdrawChallengeRequest ().SetChallengeInstanceId (CurrentChallengeID).Send ((response) => {
-			string challengeInstanceId = response.ChallengeInstanceId;
-			GSData scriptData = response.ScriptData;
-
 			if (CleanLobby) {
 				if( removeControlledPlayerVisual )
 				{

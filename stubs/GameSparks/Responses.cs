@@ -71,7 +71,7 @@ namespace GameSparks.Api.Responses
         public string ChallengeInstanceId => Payload.GetString("challengeInstanceId");
     }
 
-    public class WithdrawChallengeResponse : CreateChallengeResponse
+    public class WithdrawChallengeResponse : GSTypedResponse
     {
     }
 
