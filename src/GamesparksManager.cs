@@ -421,7 +421,7 @@ public class GamesparksManager : MonoBehaviour {
 	}
 
 
-	public void KickPlayer( string playerID, string ChallengerID, bool removeControlledPlayerVisual = true, bool ChallengeWasWithdrawn = false, bool OverwriteForceStart = false )
+	public void KickPlayer( string playerID, string ChallengeID, bool removeControlledPlayerVisual = true, bool ChallengeWasWithdrawn = false, bool OverwriteForceStart = false )
 	{
 		if( ( LobbyMainMenu.Instance.ForceStart || LobbyMainMenu.Instance.DisplayForceStart ) == true )
 		{
@@ -433,7 +433,7 @@ public class GamesparksManager : MonoBehaviour {
 			
 		Debug.LogError (" kickplayer playerID :" + playerID);
 		new LogEventRequest().SetEventKey("KickPlayer")
-			.SetEventAttribute( "ChallengeID", ChallengerID )
+			.SetEventAttribute( "ChallengeID", ChallengeID )
 			.SetEventAttribute( "PlayerID", playerID )
 			.SetEventAttribute( "ChallengeWasWithdrawn", ChallengeWasWithdrawn ? 1: 0 )
 			.Send( (response) =>	{
@@ -1113,12 +1113,12 @@ public class GamesparksManager : MonoBehaviour {
 				
 				if( !response.HasErrors )
 				{
-					GSData cupData = response.ScriptData.GetGSData( "Bot" );
-					if( cupData != null )
+					GSData botData = response.ScriptData.GetGSData( "Bot" );
+					if( botData != null )
 					{
-						bot.Score = cupData.GetInt( "Score" ) ?? 0;
-						bot.Position = cupData.GetInt( "Position" ) ?? 0;
-						bot.Name = cupData.GetString( "Name" ) ?? "bot_" + index;
+						bot.Score = botData.GetInt( "Score" ) ?? 0;
+						bot.Position = botData.GetInt( "Position" ) ?? 0;
+						bot.Name = botData.GetString( "Name" ) ?? "bot_" + index;
 					}
 				}
 				else
