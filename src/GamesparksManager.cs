@@ -1319,35 +1319,35 @@ public class GamesparksManager : MonoBehaviour {
 						foreach (KeyValuePair<string, object> item in response.VirtualGoods.BaseData)
 						{
 							
-							AntigravItem itemFound = db.SkinsList.Find(x => x.VirtualGoodName == item.Key + "");
+							AntigravItem itemFound = db.SkinsList.Find(x => x.VirtualGoodName == item.Key);
 							if (itemFound != null)
 							{
 								itemFound.IsInvisibleToPlayer = false;
 								itemFound.locked = false;
 								continue;
 							}
-							itemFound = db.ShipList.Find(x => x.VirtualGoodName == item.Key + "");
+							itemFound = db.ShipList.Find(x => x.VirtualGoodName == item.Key);
 							if (itemFound != null)
 							{
 								itemFound.IsInvisibleToPlayer = false;
 								itemFound.locked = false;
 								continue;
 							}
-							itemFound = db.WingList.Find(x => x.VirtualGoodName == item.Key + "");
+							itemFound = db.WingList.Find(x => x.VirtualGoodName == item.Key);
 							if (itemFound != null)
 							{
 								itemFound.IsInvisibleToPlayer = false;
 								itemFound.locked = false;
 								continue;
 							}
-							itemFound = db.TransList.Find(x => x.VirtualGoodName == item.Key + "");
+							itemFound = db.TransList.Find(x => x.VirtualGoodName == item.Key);
 							if (itemFound != null)
 							{
 								itemFound.IsInvisibleToPlayer = false;
 								itemFound.locked = false;
 								continue;
 							}
-							itemFound = db.PlatingList.Find(x => x.VirtualGoodName == item.Key + "");
+							itemFound = db.PlatingList.Find(x => x.VirtualGoodName == item.Key);
 							if (itemFound != null)
 							{
 								itemFound.IsInvisibleToPlayer = false;
